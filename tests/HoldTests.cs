@@ -38,7 +38,7 @@ namespace Hold.Tests
         public void PaletteListsTheBlockAndPlacesFreshCopies ()
         {
             IActivity copy = (IActivity)Place (Line).Clone ();
-            Assert.Equal ("Position / Hold: Sends its stored command line and waits for the motion to finish.",
+            Assert.Equal ("Position / Hold: Sends its command line and waits for the motion to finish.",
                 copy.Group + " / " + copy.BaseName + ": " + copy.Description);
             Assert.Empty (copy.ProgramCode);
             Assert.Null (copy.Hint);
@@ -58,13 +58,12 @@ namespace Hold.Tests
             Assert.Equal (stops, block.Checked);
             Assert.Equal (1000, editor.ReadTimeout);
             Thread.Sleep (100);
-            Assert.Equal (lines == 1 ? 9 : 0, board.BytesToRead);
+            byte[] sent = new byte [board.BytesToRead];
             if (lines == 1)
             {
-                byte[] sent = new byte [9];
                 board.Read (sent, 0, 9);
-                Assert.Equal (new byte[] { 9, 6, 0, 30, 1, 2, 3, 4, 5 }, sent);
             }
+            Assert.Equal (lines == 1 ? new byte[] { 9, 6, 0, 30, 1, 2, 3, 4, 5 } : new byte[0], sent);
         }
 
         [Theory]
