@@ -146,12 +146,13 @@ namespace KondoRobot.Rcb4.Dialogs
     {
         public Rcb4 Rcb4Settings;
         public StringList ProgramCode = new StringList ();
+        TextBox lines = new TextBox { Multiline = true, Dock = DockStyle.Fill };
+        TextBox hint = new TextBox { Dock = DockStyle.Bottom };
+
         public string Hint
         {
             get { return hint.Text; }
         }
-        TextBox lines = new TextBox { Multiline = true, Dock = DockStyle.Fill };
-        TextBox hint = new TextBox { Dock = DockStyle.Bottom };
 
         public LinkHoldDialog ()
         {
