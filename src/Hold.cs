@@ -111,6 +111,7 @@ namespace Hold
                 this.ProgramCode.AddRange(dialog.ProgramCode.ToStringArray ());
                 this.Hint = dialog.Hint;
             }
+            dialog.Dispose ();
             return result;
         }
 

@@ -12,7 +12,7 @@ namespace Flowchart
 {
     public class ActivityBase
     {
-        public static readonly ActivityBase Empty = new ActivityBase ();
+        public static ActivityBase Empty = new ActivityBase ();
         public Forms.Canvas MyCanvas;
         public bool Checked;
         public StringList ProgramCode = new StringList ();
