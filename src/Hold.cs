@@ -61,8 +61,8 @@ namespace Hold
             // it just passes on to the next block.
             if (ProgramCode.Count == 1)
             {
-                KondoRobot.Rcb4.Rcb4 Rcb4 = MyCanvas.DataPack as KondoRobot.Rcb4.Rcb4;
-                SerialPort port = Rcb4.ComPort;
+                KondoRobot.Rcb4.Rcb4 rcb4 = MyCanvas.DataPack as KondoRobot.Rcb4.Rcb4;
+                SerialPort port = rcb4.ComPort;
                 ByteList sendJoints = new ByteList ();
                 sendJoints.CommaText = (string)ProgramCode [0];
                 // When the command is not acknowledged, the motion wait is skipped and the flow
@@ -74,7 +74,7 @@ namespace Hold
                     int readTimeout = port.ReadTimeout;
                     // The controller gets one frame per unit of the fourth command byte plus five
                     // frames of slack; e.g. Frame 10 and byte 20 give a 250 ms read timeout.
-                    int wait = Rcb4.Config.Frame * (sendJoints [3] + 5);
+                    int wait = rcb4.Config.Frame * (sendJoints [3] + 5);
                     port.ReadTimeout = wait;
 
                     byte[] jointMotions = new byte [8];
